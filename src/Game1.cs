@@ -124,11 +124,11 @@ namespace LD39
 
             // Atlas data is read from an absolute path under the working directory, so the game
             // must run from its output folder.
-            SpriteManager.AddAtlas("player", "player", Environment.CurrentDirectory + @"\" + Content.RootDirectory + @"\playerspritedata.xml");
-            SpriteManager.AddAtlas("enemy", "enemy", Environment.CurrentDirectory + @"\" + Content.RootDirectory + @"\enemyspritedata.xml");
-            SpriteManager.AddAtlas("sfx", "sfx", Environment.CurrentDirectory + @"\" + Content.RootDirectory + @"\sfxdata.xml");
-            SpriteManager.AddAtlas("items", "items", Environment.CurrentDirectory + @"\" + Content.RootDirectory + @"\itemsdata.xml");
-            SpriteManager.AddAtlas("ui", "ui", Environment.CurrentDirectory + @"\" + Content.RootDirectory + @"\uispritedata.xml");
+            SpriteManager.AddAtlas("player", "player", Environment.CurrentDirectory + "/" + Content.RootDirectory + "/playerspritedata.xml");
+            SpriteManager.AddAtlas("enemy", "enemy", Environment.CurrentDirectory + "/" + Content.RootDirectory + "/enemyspritedata.xml");
+            SpriteManager.AddAtlas("sfx", "sfx", Environment.CurrentDirectory + "/" + Content.RootDirectory + "/sfxdata.xml");
+            SpriteManager.AddAtlas("items", "items", Environment.CurrentDirectory + "/" + Content.RootDirectory + "/itemsdata.xml");
+            SpriteManager.AddAtlas("ui", "ui", Environment.CurrentDirectory + "/" + Content.RootDirectory + "/uispritedata.xml");
 
             LevlBackdrop = Content.Load<Texture2D>("level");
             IntroScreen1 = Content.Load<Texture2D>("introScreen");
