@@ -173,7 +173,7 @@ namespace LD39
                     Velocity == Vector2.Zero)
                 {
                     //Change the direction of the enemy if it needs changing
-                    if (dir.X < 0 && Math.Abs(dir.X) > dir.Y)
+                    if (dir.X < 0 && Math.Abs(dir.X) > Math.Abs(dir.Y))
                     {
                         Facing = (int)Direction.West;
                         CurrentSprite = LeftFace;

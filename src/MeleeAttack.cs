@@ -126,8 +126,8 @@ namespace LD39
                             actor.TakeDamage(Damage);
                             var direction = GetDirection(actor.Position);
                             actor.Velocity = new Vector2(KnockBack * @direction.X, KnockBack * @direction.Y);
+                            _hasHit = true;
                         }
-                        _hasHit = true;
                     }
                 }
             }

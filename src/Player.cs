@@ -423,9 +423,9 @@ namespace LD39
             {
                 OnDeath();
             }
-            // Knockback of 5 px per Facing step sideways and 5 upward: Facing 1 gives (-5, -5),
-            // Facing 0 gives (0, -5).
-            Velocity = new Vector2(5 * -Facing, -5);
+            // Knockback of 5 px away from the side faced and 5 upward: Facing 1 gives (-5, -5),
+            // Facing 3 gives (5, -5), Facing 0 and 2 give (0, -5).
+            Velocity = new Vector2(-5 * FacingToDirection().X, -5);
             AudioContentManager.Instance.PlayEffect("playerhit2");
             base.TakeDamage(amount);
         }

@@ -146,6 +146,15 @@ namespace LD39.Tests
             Assert.Equal(65, beside.Health);
             Assert.True(beside.Velocity.X > 0);
             Assert.Equal(100, away.Health);
+
+            // A swing that touches no one at first still hits an enemy that steps into it.
+            play.Step(0.3f);
+            beside.TakeDamage(100);
+            play.Step(0.001f, Keys.LeftShift);
+            play.Step(0.001f);
+            away.Position = player.Position + new Vector2(30, 0);
+            play.Step(0.001f);
+            Assert.Equal(65, away.Health);
         }
 
         [Fact]
@@ -194,6 +203,18 @@ namespace LD39.Tests
             Assert.Equal(2, player.KillCount);
             Assert.DoesNotContain(walker, play.Manager.Enemies);
             play.AssertLasts(walker, 7f);
+
+            // One that walked up from below keeps facing north when it strikes a player just
+            // above and to its left.
+            var climber = play.SpawnAt(player.Position + new Vector2(2, 60));
+            for (int i = 0; i < 40 && Vector2.Distance(climber.Position, player.Position) >= 25; i++)
+                play.Step(0.05f);
+            climber.Position = player.Position + new Vector2(4, 20);
+            energy = player.Energy;
+            for (int i = 0; i < 40 && player.Energy == energy; i++)
+                play.Step(0.05f);
+            Assert.True(player.Energy < energy);
+            Assert.Equal((int)Direction.North, climber.Facing);
         }
 
         [Fact]

@@ -90,10 +90,8 @@ namespace LD39.Entities
             {
                 foreach (Entity e in _toRemove)
                 {
-                    // Removed entities are not taken out of _lateUpdatEntities, so they stay in
-                    // that list after Dispose and are skipped only because RemoveObject disabled
-                    // them.
                     Entities.Remove(e);
+                    _lateUpdatEntities.Remove(e);
                     e.Dispose();
                 }
                 _toRemove.Clear();
