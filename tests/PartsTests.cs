@@ -8,6 +8,7 @@ using LD39.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
 
@@ -25,15 +26,18 @@ namespace LD39.Tests
         {
             public int Awoken;
             public int Updates;
+            public int LateUpdates;
 
             public Marker(string name, bool permanent)
             {
                 Name = name;
                 Permanent = permanent;
+                DoLateUpdate = true;
             }
 
             public override void Awake() => Awoken++;
             public override void Update(float deltaTime) => Updates++;
+            public override void LateUpdate(float deltaTime) => LateUpdates++;
             public override void Draw(SpriteBatch sb) { }
         }
 
@@ -42,6 +46,15 @@ namespace LD39.Tests
             private readonly Queue<int> _rolls;
             public Rolls(params int[] rolls) { _rolls = new Queue<int>(rolls); }
             public override int Next(int minValue, int maxValue) => _rolls.Dequeue();
+        }
+
+        private class Counted : Control
+        {
+            public int Awoken;
+            public int Initialized;
+
+            public override void Awake() => Awoken++;
+            public override void Initialize() => Initialized++;
         }
 
         [Fact]
@@ -87,6 +100,17 @@ namespace LD39.Tests
             Assert.Empty(ui.Controls);
             ui.Update(0);
             Assert.False(ui.MouseIsOverUi);
+
+            var counted = new Counted();
+            ui.RegisterControl(counted);
+            ui.Update(0);
+            ui.Update(0);
+            Assert.Equal((1, 1), (counted.Awoken, counted.Initialized));
+            var dropped = new Counted();
+            ui.RegisterControl(dropped);
+            ui.UnRegisterControl(dropped);
+            ui.Update(0);
+            Assert.Equal(new Control[] { counted }, ui.Controls);
         }
 
         [Fact]
@@ -132,6 +156,8 @@ namespace LD39.Tests
             }
             button.Update(0);
             Assert.Equal(UiFill, play.Drawn(button.Draw, mouse.X, mouse.Y));
+            // The fixed sprite keeps its own 16x16 size instead of growing to the label.
+            Assert.Equal(Color.Black, play.Drawn(button.Draw, mouse.X + 8, mouse.Y));
 
             Click();
             Assert.Equal(1, clicks);
@@ -195,9 +221,12 @@ namespace LD39.Tests
             manager.RemoveAllObjects(false);
             manager.Update(0);
             Assert.Equal(new Entity[] { permanent }, manager.Entities);
+            manager.LateUpdate(0);
             manager.RemoveAllObjects(true);
             manager.Update(0);
             Assert.Empty(manager.Entities);
+            manager.LateUpdate(0);
+            Assert.Equal(1, permanent.LateUpdates);
         }
 
         [Fact]
@@ -235,7 +264,10 @@ namespace LD39.Tests
             Assert.Equal(40, enemy.Health);
 
             var player = play.Player;
+            play.Step(0.001f, Keys.A);
             player.TakeDamage(10);
+            // Knocked back away from the side it faces, and up.
+            Assert.Equal(new Vector2(5, -5), player.Velocity);
             play.Step(0.2f);
             player.TakeDamage(10);
             Assert.Equal(90, player.Energy);

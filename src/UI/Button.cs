@@ -37,14 +37,15 @@ namespace LD39.UI
             Padding = 2;
 
 
-            // This sprite-sized Size holds only until RecalculateBounds, which resizes the button
-            // to the label.
+            // A fixed-sprite button keeps this sprite-sized Size; RecalculateBounds resizes any
+            // other button to its label.
             Size = new Vector2(_defaultSpriteId.SourceRect.Width, _defaultSpriteId.SourceRect.Height);
         }
 
         public override void Initialize()
         {
-            RecalculateBounds();
+            if (!IsFixedSprite)
+                RecalculateBounds();
             _label.AnchoredRect = Bounds;
             base.Initialize();
         }
@@ -84,7 +85,8 @@ namespace LD39.UI
 
             _currentlyVisibleSprite.Rotation = Rotation;
 
-            RecalculateBounds();
+            if (!IsFixedSprite)
+                RecalculateBounds();
 
             // The sprite swaps to the hover sprite before any click check. The click fires on
             // release of the left button while the cursor is over the button.
@@ -100,6 +102,12 @@ namespace LD39.UI
 
             // The destination is assigned again because the visible sprite may have changed above.
             _currentlyVisibleSprite.DestinationRect = this.Bounds;
+        }
+
+        public override void Dispose()
+        {
+            _label.Dispose();
+            base.Dispose();
         }
 
         public override void Draw(SpriteBatch sb)

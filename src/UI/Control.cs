@@ -72,7 +72,12 @@ namespace LD39.UI
             if (currentInstances == 0)
                 Name = name;
             else
+            {
+                // A disposed control lowers the count, so skip numbers that a live control holds.
+                while (AllControls.Any(x => x.Name == name + $"({currentInstances + 1})"))
+                    currentInstances++;
                 Name = name + $"({currentInstances + 1})";
+            }
         }
 
         /// <summary>
@@ -202,7 +207,7 @@ namespace LD39.UI
         /// After Dispose the control is gone from the registry, so the lookups no longer find it
         /// and name counting ignores it.
         /// </summary>
-        public void Dispose()
+        public virtual void Dispose()
         {
             AllControls.Remove(this);
             IsEnabled = false;

@@ -49,7 +49,7 @@ namespace LD39.UI
                     if (!Controls.Contains(control))
                     {
                         Controls.Add(control);
-                        control.Awake();
+                        control.Initialize();
                     }
                 }
                 _toRegister.Clear();
@@ -95,7 +95,7 @@ namespace LD39.UI
 
         public void UnRegisterControl(Control control)
         {
-            if(control != null && !_toRegister.Contains(control))
+            if(control != null && !_toUnregister.Contains(control))
             {
                 _toUnregister.Add(control);
             }
