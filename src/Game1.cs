@@ -33,7 +33,7 @@ namespace LD39
 
         private SpriteBatch _sb;
 
-        public Texture2D LevlBackdrop;
+        public Texture2D LevelBackdrop;
         public Texture2D IntroScreen1;
         public Texture2D IntroScreen2;
         public Texture2D IntroScreen3;
@@ -130,7 +130,7 @@ namespace LD39
             SpriteManager.AddAtlas("items", "items", Environment.CurrentDirectory + "/" + Content.RootDirectory + "/itemsdata.xml");
             SpriteManager.AddAtlas("ui", "ui", Environment.CurrentDirectory + "/" + Content.RootDirectory + "/uispritedata.xml");
 
-            LevlBackdrop = Content.Load<Texture2D>("level");
+            LevelBackdrop = Content.Load<Texture2D>("level");
             IntroScreen1 = Content.Load<Texture2D>("introScreen");
             IntroScreen2 = Content.Load<Texture2D>("introScreen2");
             IntroScreen3 = Content.Load<Texture2D>("introScreen3");
@@ -206,7 +206,7 @@ namespace LD39
             GraphicsDevice.Clear(Color.CornflowerBlue);
             _sb.Begin();
             // The backdrop is drawn every frame; intro screens or gameplay are drawn over it.
-            _sb.Draw(LevlBackdrop, ScreenRect, Color.White);
+            _sb.Draw(LevelBackdrop, ScreenRect, Color.White);
 
             #region dumber
 

@@ -16,7 +16,7 @@ namespace LD39
         private Label _energyLevelLabel;
         private Label _killCountLabel;
         private Label _centerScreenLabel;
-        private Label _waveCount;
+        private Label _waveCountLabel;
 
         /// <summary>
         /// Resolved through GameManager on every access, so Initialize and Update need the player
@@ -64,16 +64,16 @@ namespace LD39
             // Example: an 800x600 window and a 200x20 text size give (300, 290).
             _centerScreenLabel.Position = new Vector2(Window.Width / 2 - (labelSize.X / 2), Window.Height / 2 - (labelSize.Y / 2));
 
-            _waveCount = new Label(UiFont, "");
+            _waveCountLabel = new Label(UiFont, "");
             // Wave label sits 300 px in from the right edge, kill count 150 px, both on the energy
             // label's row.
-            _waveCount.Position = new Vector2(Window.Right - 300, _energyLevelLabel.Position.Y);
-            _waveCount.TextColor = Color.GreenYellow;  
+            _waveCountLabel.Position = new Vector2(Window.Right - 300, _energyLevelLabel.Position.Y);
+            _waveCountLabel.TextColor = Color.GreenYellow;  
 
             _uiManager.RegisterControl(_energyBar);
             _uiManager.RegisterControl(_killCountLabel);
             _uiManager.RegisterControl(_centerScreenLabel);
-            _uiManager.RegisterControl(_waveCount);
+            _uiManager.RegisterControl(_waveCountLabel);
             _uiManager.RegisterControl(_energyLevelLabel);
 
         }
@@ -82,7 +82,7 @@ namespace LD39
         {
             _energyBar.CurrentValue = _player.Energy;
             _killCountLabel.Text = $"Kill Count: {_player.KillCount}";
-            _waveCount.Text = $"Wave: {GameManager.Instance.Spawner.Wave}";
+            _waveCountLabel.Text = $"Wave: {GameManager.Instance.Spawner.Wave}";
             _energyLevelLabel.Text = $"{_player.Energy} / {_player.MaxEnergy}";
 
             if (_currentGameState == GameState.BetweenWaves)

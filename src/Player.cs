@@ -26,10 +26,9 @@ namespace LD39
 
         private float _attackSpriteTimer = 0f;
         /// <summary>
-        /// Seconds between 1-point drains, not an amount per second. At 1.0 a full 100 lasts 100 s
-        /// with no shooting.
+        /// Seconds between 1-point drains. At 1.0 a full 100 lasts 100 s with no shooting.
         /// </summary>
-        private float _energyDrainRate = 1.0f;
+        private float _energyDrainInterval = 1.0f;
         /// <summary>
         /// Extra energy spent per shot, on top of the timed drain.
         /// </summary>
@@ -344,7 +343,7 @@ namespace LD39
 
                 // Drain happens only while Running. The timer keeps growing in other states, so
                 // the first Running frame after a pause or wave break drains at once.
-                if (_timer >= _energyDrainRate && GameManager.Instance.CurrentState == GameState.Running)
+                if (_timer >= _energyDrainInterval && GameManager.Instance.CurrentState == GameState.Running)
                 {
                     Energy -= 1;
                     _timer = 0f;

@@ -13,14 +13,14 @@ namespace LD39.Entities
             private set;
         }
 
-        private List<Entity> _lateUpdatEntities;
+        private List<Entity> _lateUpdateEntities;
         private List<Entity> _toAdd;
         private List<Entity> _toRemove;
 
         public EntityManager()
         {
             Entities = new List<Entity>();
-            _lateUpdatEntities = new List<Entity>();
+            _lateUpdateEntities = new List<Entity>();
 
             _toAdd = new List<Entity>();
             _toRemove = new List<Entity>();
@@ -73,7 +73,7 @@ namespace LD39.Entities
                     // DoLateUpdate is read once here; changing it after the entity is added has no
                     // effect.
                     if (e.DoLateUpdate)
-                        _lateUpdatEntities.Add(e);
+                        _lateUpdateEntities.Add(e);
                 }
                 _toAdd.Clear();
             }
@@ -91,7 +91,7 @@ namespace LD39.Entities
                 foreach (Entity e in _toRemove)
                 {
                     Entities.Remove(e);
-                    _lateUpdatEntities.Remove(e);
+                    _lateUpdateEntities.Remove(e);
                     e.Dispose();
                 }
                 _toRemove.Clear();
@@ -100,10 +100,10 @@ namespace LD39.Entities
 
         public void LateUpdate(float deltaTime)
         {
-            if (_lateUpdatEntities.Count == 0)
+            if (_lateUpdateEntities.Count == 0)
                 return;
 
-            foreach (var entity in _lateUpdatEntities)
+            foreach (var entity in _lateUpdateEntities)
             {
                 if (!entity.IsEnabled)
                     continue;
@@ -142,8 +142,8 @@ namespace LD39.Entities
             _toAdd = null;
             _toRemove.Clear();
             _toRemove = null;
-            _lateUpdatEntities.Clear();
-            _lateUpdatEntities = null;
+            _lateUpdateEntities.Clear();
+            _lateUpdateEntities = null;
             Entities.Clear();
             Entities = null;
 

@@ -50,12 +50,12 @@ namespace LD39.Graphics
             }
         }
 
-        public static void DrawVerticie(SpriteBatch sb, Vector2 point, Color lineColor, int size)
+        public static void DrawVertex(SpriteBatch sb, Vector2 point, Color lineColor, int size)
         {
             sb.Draw(texture, new Rectangle((int)point.X, (int)point.Y, size, size), lineColor);
         }
 
-        public static void DrawVerticie(SpriteBatch sb, Point point, Color lineColor, int size)
+        public static void DrawVertex(SpriteBatch sb, Point point, Color lineColor, int size)
         {
             sb.Draw(texture, new Rectangle(point.X, point.Y, size, size), lineColor);
         }

@@ -11,8 +11,8 @@ namespace LD39.UI
     /// </summary>
     public class Button : Control
     {
-        private readonly Sprite _defaultSpriteId;
-        private readonly Sprite _hoverSpriteId;
+        private readonly Sprite _defaultSprite;
+        private readonly Sprite _hoverSprite;
         private readonly Label _label;
         private readonly string _atlasId;
 
@@ -29,9 +29,9 @@ namespace LD39.UI
         public Button(string defaultSpriteId, string hoverSpriteId, string atlasId, SpriteFont font)
         {
             _atlasId = atlasId;
-            _defaultSpriteId = new Sprite(atlasId, defaultSpriteId);
-            _hoverSpriteId = new Sprite(atlasId, hoverSpriteId);
-            _currentlyVisibleSprite = _defaultSpriteId;
+            _defaultSprite = new Sprite(atlasId, defaultSpriteId);
+            _hoverSprite = new Sprite(atlasId, hoverSpriteId);
+            _currentlyVisibleSprite = _defaultSprite;
 
             _label = new Label(font, "NEW_BUTTON") {Padding = 2};
             Padding = 2;
@@ -39,7 +39,7 @@ namespace LD39.UI
 
             // A fixed-sprite button keeps this sprite-sized Size; RecalculateBounds resizes any
             // other button to its label.
-            Size = new Vector2(_defaultSpriteId.SourceRect.Width, _defaultSpriteId.SourceRect.Height);
+            Size = new Vector2(_defaultSprite.SourceRect.Width, _defaultSprite.SourceRect.Height);
         }
 
         public override void Initialize()
@@ -92,13 +92,13 @@ namespace LD39.UI
             // release of the left button while the cursor is over the button.
             if (HitTest(Input.MousePosition))
             {
-                _currentlyVisibleSprite = _hoverSpriteId;
+                _currentlyVisibleSprite = _hoverSprite;
                 if (Input.GetButtonUp(Input.MouseButton.Left))
                 {
                   OnClick?.Invoke(this);
                 }
             }
-            else _currentlyVisibleSprite = _defaultSpriteId;
+            else _currentlyVisibleSprite = _defaultSprite;
 
             // The destination is assigned again because the visible sprite may have changed above.
             _currentlyVisibleSprite.DestinationRect = this.Bounds;
