@@ -33,30 +33,29 @@ namespace LD39
             Sprite = new Sprite("sfx", "MeleeSwingEffect");
             Sprite.OriginIsCenter = true;
             Sprite.SetDrawLayer(0.1f);
-            // Facing follows the player's keys: 0 is W, 1 is D, 2 is S, 3 is A.
             var x = 0;
             var y = 0;
             //Set Facing 
-            if (owner.Facing == 2)
+            if (owner.Facing == (int)Direction.South)
             {
                 x = owner.Bounds.Left - (RangeBuff / 2);
                 y = owner.Bounds.Center.Y;
                 Sprite.Rotation -= (float)Math.PI * 1.5f;
 
             }
-            if (owner.Facing == 0)
+            if (owner.Facing == (int)Direction.North)
             {
                 Sprite.Rotation -= (float)Math.PI / 2;
                 x = owner.Bounds.Left - (RangeBuff / 2);
                 y = owner.Bounds.Center.Y - Sprite.SourceRect.Height - RangeBuff;
             }
-            if (owner.Facing == 1)
+            if (owner.Facing == (int)Direction.East)
             {
                 x = owner.Bounds.Center.X;
                 y = owner.Bounds.Top - (RangeBuff / 2);
 
             }
-            if (Owner.Facing == 3)
+            if (Owner.Facing == (int)Direction.West)
             {
                 x = owner.Bounds.Center.X - Sprite.SourceRect.Width - RangeBuff;
                 y = owner.Bounds.Top - (RangeBuff / 2);

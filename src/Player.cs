@@ -208,24 +208,24 @@ namespace LD39
                     if (Input.GetKey(Keys.A))
                     {
                         movement.X -= _moveSpeed * deltaTime;
-                        Facing = 3;
+                        Facing = (int)Direction.West;
                         CurrentSprite = LeftFace;
                     }
                     if (Input.GetKey(Keys.D))
                     {
                         movement.X += _moveSpeed * deltaTime;
-                        Facing = 1;
+                        Facing = (int)Direction.East;
                         CurrentSprite = RightFace;
                     }
                     if (Input.GetKey(Keys.W))
                     {
-                        Facing = 0;
+                        Facing = (int)Direction.North;
                         movement.Y -= _moveSpeed * deltaTime;
                         CurrentSprite = BackFace;
                     }
                     if (Input.GetKey(Keys.S))
                     {
-                        Facing = 2;
+                        Facing = (int)Direction.South;
                         movement.Y += _moveSpeed * deltaTime;
                         CurrentSprite = DefaultSprite;
                     }
@@ -247,7 +247,7 @@ namespace LD39
                     {
                         // Fired before the sprite swap; FireProjectile also takes the energy cost.
                         FireProjectile();
-                        if (Facing == 0)
+                        if (Facing == (int)Direction.North)
                         {
                             // Records the sprite to return to once the attack display ends.
                             if (_preAttackSprite != _backFaceShootSprite)
@@ -257,7 +257,7 @@ namespace LD39
                             CurrentSprite = _backFaceShootSprite;
                             _currentAttackSprite = CurrentSprite;
                         }
-                        if (Facing == 1)
+                        if (Facing == (int)Direction.East)
                         {
                             if (_preAttackSprite != _rightShootSprite)
                             {
@@ -266,7 +266,7 @@ namespace LD39
                             CurrentSprite = _rightShootSprite;
                             _currentAttackSprite = CurrentSprite;
                         }
-                        if (Facing == 2)
+                        if (Facing == (int)Direction.South)
                         {
                             if (_preAttackSprite != _frontFaceShootSprite)
                             {
@@ -275,7 +275,7 @@ namespace LD39
                             CurrentSprite = _frontFaceShootSprite;
                             _currentAttackSprite = CurrentSprite;
                         }
-                        if (Facing == 3)
+                        if (Facing == (int)Direction.West)
                         {
                             if (_preAttackSprite != _leftShootSprite)
                             {
@@ -290,7 +290,7 @@ namespace LD39
                     if (Input.GetKeyDown(Keys.LeftShift))
                     {
                         PerformMeleeAttack();
-                        if (Facing == 0)
+                        if (Facing == (int)Direction.North)
                         {
                             if (_preAttackSprite != _backFaceMeleeSprite)
                             {
@@ -299,7 +299,7 @@ namespace LD39
                             CurrentSprite = _backFaceMeleeSprite;
                             _currentAttackSprite = CurrentSprite;
                         }
-                        if (Facing == 1)
+                        if (Facing == (int)Direction.East)
                         {
                             if (_preAttackSprite != _rightMeleeSprite)
                             {
@@ -308,7 +308,7 @@ namespace LD39
                             CurrentSprite = _rightMeleeSprite;
                             _currentAttackSprite = CurrentSprite;
                         }
-                        if (Facing == 2)
+                        if (Facing == (int)Direction.South)
                         {
                             if (_preAttackSprite != _frontFaceMeleeSprite)
                             {
@@ -317,7 +317,7 @@ namespace LD39
                             CurrentSprite = _frontFaceMeleeSprite;
                             _currentAttackSprite = CurrentSprite;
                         }
-                        if (Facing == 3)
+                        if (Facing == (int)Direction.West)
                         {
                             if (_preAttackSprite != _leftMeleeSprite)
                             {
@@ -383,7 +383,7 @@ namespace LD39
             var projectile = new Projectile(new Vector2(dir.X,dir.Y),this);
             // Spawned 15 px ahead along X, at the body's vertical centre.
             projectile.Position = new Vector2(Position.X + 15 * dir.X, Bounds.Center.Y);
-            // Quarter turns per Facing value: Facing 3 gives 3π/2.
+            // Quarter turns per Facing value: West (3) gives 3π/2.
             projectile.ProjectileSprite.Rotation = Facing * ((float)Math.PI / 2);
             EntityManager.Instance.AddObject(projectile);
             Energy -= _energyCost;
@@ -422,8 +422,8 @@ namespace LD39
             {
                 OnDeath();
             }
-            // Knockback of 5 px away from the side faced and 5 upward: Facing 1 gives (-5, -5),
-            // Facing 3 gives (5, -5), Facing 0 and 2 give (0, -5).
+            // Knockback of 5 px away from the side faced and 5 upward: East gives (-5, -5), West
+            // gives (5, -5), North and South give (0, -5).
             Velocity = new Vector2(-5 * FacingToDirection().X, -5);
             AudioContentManager.Instance.PlayEffect("playerhit2");
             base.TakeDamage(amount);
