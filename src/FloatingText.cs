@@ -21,9 +21,7 @@ namespace LD39
             _textLabel = new Label(Game1.Instance.MicroFont, text);
 
             // Offsets by half the measured width so the text is centred on the given point.
-            var genPos = new Vector2(position.X - Game1.Instance.MicroFont.MeasureString(text).X / 2, position.Y);
-
-            Position = genPos;
+            Position = new Vector2(position.X - Game1.Instance.MicroFont.MeasureString(text).X / 2, position.Y);
         }
 
         public override void Update(float deltaTime)

@@ -60,7 +60,7 @@ namespace LD39
             // computed once here and not redone when the text changes.
             _centerScreenLabel = new Label(UiFont, "NEXT WAVE IN 999");
             _centerScreenLabel.TextColor = Color.IndianRed;
-            var labelSize = Game1.Instance.UiFont.MeasureString(_centerScreenLabel.Text);
+            var labelSize = UiFont.MeasureString(_centerScreenLabel.Text);
             // Example: an 800x600 window and a 200x20 text size give (300, 290).
             _centerScreenLabel.Position = new Vector2(Window.Width / 2 - (labelSize.X / 2), Window.Height / 2 - (labelSize.Y / 2));
 

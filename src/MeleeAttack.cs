@@ -99,7 +99,7 @@ namespace LD39
                     target.TakeDamage(Damage);
                     var direction = GetDirection(target.Position);
                     // Knockback replaces the target's velocity rather than adding to it.
-                    target.Velocity = new Vector2(KnockBack * @direction.X,KnockBack * @direction.Y);
+                    target.Velocity = new Vector2(KnockBack * direction.X,KnockBack * direction.Y);
                     _hasHit = true;
                 }
             }
@@ -124,7 +124,7 @@ namespace LD39
                         {
                             actor.TakeDamage(Damage);
                             var direction = GetDirection(actor.Position);
-                            actor.Velocity = new Vector2(KnockBack * @direction.X, KnockBack * @direction.Y);
+                            actor.Velocity = new Vector2(KnockBack * direction.X, KnockBack * direction.Y);
                             _hasHit = true;
                         }
                     }

@@ -380,7 +380,7 @@ namespace LD39
         {
             
             var dir = FacingToDirection();
-            var projectile = new Projectile(new Vector2(dir.X,dir.Y),this);
+            var projectile = new Projectile(dir, this);
             // Spawned 15 px ahead along X, at the body's vertical centre.
             projectile.Position = new Vector2(Position.X + 15 * dir.X, Bounds.Center.Y);
             // Quarter turns per Facing value: West (3) gives 3π/2.

@@ -97,7 +97,7 @@ namespace LD39
 
         private void SpawnWave()
         {
-            if (!(_spawnTimer >= _spawnDelay)) return;
+            if (_spawnTimer < _spawnDelay) return;
 
             SpawnBaddie();
             _spawnsRemaining--;

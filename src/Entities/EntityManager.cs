@@ -128,12 +128,12 @@ namespace LD39.Entities
         public static Entity FindEntityByName(string name)
         {
             // Returns the first match in insertion order, or null if none.
-            return Instance.Entities.Find(new Predicate<Entity>((Entity o) => { return o.Name == name; }));
+            return Instance.Entities.Find(o => o.Name == name);
         }
 
         public static Entity FindEntityById(string id)
         {
-            return Instance.Entities.Find(new Predicate<Entity>((Entity o) => { return o.Id == id; }));
+            return Instance.Entities.Find(o => o.Id == id);
         }
 
         public virtual void Dispose()

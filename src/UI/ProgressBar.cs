@@ -30,7 +30,7 @@ namespace LD39.UI
         {
             _atlasId = atlasId;
             BaseValue = 0.0f;
-            CurrentValue = (int) BaseValue;
+            CurrentValue = BaseValue;
             _barBaseSprite = new Sprite(atlasId, barBaseSpriteId) {OriginIsCenter = false};
             _valueBarSprite = new Sprite(atlasId, valueBarSpriteId) {OriginIsCenter = false};
 
@@ -41,7 +41,7 @@ namespace LD39.UI
         {
             // The ratio is clamped to 0..1, so values over BaseValue fill the bar and negative
             // values empty it.
-            var clampedValue = MathHelper.Clamp((float)(CurrentValue / BaseValue), 0.0f, 1.0f);
+            var clampedValue = MathHelper.Clamp(CurrentValue / BaseValue, 0.0f, 1.0f);
 
             _barBaseSprite.DestinationRect =
                 new Rectangle((int)Position.X, (int)Position.Y, (int) Size.X, (int)Size.Y);
